@@ -1,0 +1,91 @@
+using UnityEngine;
+
+
+public class Immortal<T> : MonoBehaviour where T : Immortal<T> 
+{
+	static T m_Instance = default(T);
+	static bool canCreate = true;
+
+    public static T instance
+	{
+		get
+		{
+			if (m_Instance == null)
+			{
+				m_Instance = FindObjectOfType(typeof(T)) as T;
+				if (m_Instance == null)
+				{					
+					if (canCreate)
+					{
+						m_Instance = new GameObject (typeof(T).ToString (), typeof(T)).GetComponent<T> ();
+
+					}
+					
+					if (m_Instance == null)
+					{
+						Debug.LogError("Immortal Instance Init ERROR - " + typeof(T).ToString()+"");
+					}
+				}
+				else
+				{
+					((Immortal<T>)m_Instance).Init();
+				}
+			}
+
+			return m_Instance;
+		}
+	}
+
+	public Transform transform
+	{
+		get;
+		private set;
+	}
+	public GameObject gameObject
+	{
+		get;
+		private set;
+	}
+    public int InstanceID;
+
+	public static bool CheckInstance()
+	{
+		return m_Instance != null;
+	}
+
+	void Awake()
+	{
+		Init();
+	}
+
+	void Init()
+	{
+		if (m_Instance == null)
+		{
+			transform = base.transform;
+			gameObject = base.gameObject;
+            InstanceID = GetInstanceID();
+			m_Instance = this as T;
+
+			if (transform.parent == null)
+			{
+				DontDestroyOnLoad(base.gameObject);
+			}
+			OnInit();
+		}
+		else
+		{
+			if (m_Instance != this)
+			{			
+				DestroyImmediate(base.gameObject);
+			}
+		}
+	}
+
+	void OnApplicationQuit()
+	{
+		canCreate = false;
+	}
+
+	protected virtual void OnInit(){}
+}
