@@ -304,6 +304,7 @@ public class CharacterController : MonoBehaviourSingleton<CharacterController>
 
     public void Die()
     {
+        MonoBehaviourSingleton<PlayCameraController>.instance.Shake();
     }
 
     public void Respawn()

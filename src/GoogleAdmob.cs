@@ -33,6 +33,7 @@ public class GoogleAdmob : MonoBehaviourSingleton<GoogleAdmob>
     {
         DontDestroyOnLoad(this.gameObject);
         InitVideoReward();
+        RequestInterstitial();
     }
 
     #region=================banner[상단/하단 광고 배너]

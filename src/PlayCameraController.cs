@@ -104,5 +104,8 @@ public class PlayCameraController : MonoBehaviourSingleton<PlayCameraController>
 
     public void Shake()
     {
+        shakeMode = true;
+        updateTime = 0;
+        originalPos = transform.position;
     }
 }
