@@ -40,7 +40,7 @@ public static class Program
                 var target = Find(argument);
                 if (target == null) break;
                 Host.Press(Camera.main.WorldToScreenPoint(target.transform.position));
-                Host.Step(5);
+                Host.Step(1);
                 Host.Release();
                 Host.Step(1);
                 break;
@@ -89,6 +89,7 @@ public static class Program
             if (found != null)
                 Console.WriteLine(root + ": " + string.Join(", ", found.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
         }
+        if (Camera.main != null) Console.WriteLine("camera: " + Camera.main.transform.position);
         var character = GameObject.Find("Character");
         if (character != null)
             Console.WriteLine("character: " + character.transform.position + " " + character.GetComponent<CharacterController>().GetCurrentState);

@@ -64,8 +64,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
 
-        public bool isPlaying { get { return states.Any(s => s.playing); } }
-
         public void AddClip(AnimationClip clip, string newName)
         {
             clip.name = newName;

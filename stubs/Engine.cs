@@ -33,8 +33,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return id; }
 
-        public override string ToString() { return name; }
-
         public static void Destroy(Object o) { Engine.destroyQueue.Add(o); }
 
         public static void DestroyImmediate(Object o) { Engine.Destroy(o); }

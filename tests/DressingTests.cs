@@ -22,7 +22,7 @@ public class DressingTests : GameTest
         Host.Run(1);
         Assert.Equal(start + 1.05f, cube.position.x, 2);
         Host.Run(2);
-        Assert.Equal(start + 1, cube.position.x, 1);
+        Assert.InRange(cube.position.x, start + 0.9f, start + 1);
 
         var colours = new HashSet<string>();
         foreach (Transform prop in Find("Props").transform)

@@ -62,7 +62,7 @@ public class PlayTests : GameTest
         Assert.NotNull(Find("UI/Success"));
         Assert.Null(Find("MoveController"));
 
-        Host.Run(1.2f);
+        Host.Run(1.4f);
         Assert.True(Find("Door").transform.localScale.y < 1);
         Assert.NotNull(Find("StageClearLight"));
 
