@@ -92,7 +92,7 @@ namespace UnityEngine
         {
             bool was = activeInHierarchy;
             active = value;
-            if (was != activeInHierarchy) Engine.Activate(this, value);
+            if (was != activeInHierarchy && !Engine.building) Engine.Activate(this, value);
         }
 
         /// <summary>The first active object at a "Parent/Child" path.</summary>

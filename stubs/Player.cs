@@ -120,7 +120,7 @@ namespace Stubs
 
         public static void Release() { Input.up = true; }
 
-        /// <summary>Destroys every object and sets time, input and the SDKs back to their start.</summary>
+        /// <summary>As a restart: every object destroyed; time, input and the SDKs at their start; PlayerPrefs read again from their file.</summary>
         public static void Reset()
         {
             foreach (var go in Engine.objects.Where(g => g.transform.parent == null).ToList()) Engine.Destroy(go);
@@ -131,6 +131,7 @@ namespace Stubs
             Engine.frame = 0;
             Time.now = 0;
             Input.down = Input.up = false;
+            if (dataPath != null) PlayerPrefs.Load();
             GoogleMobileAds.Api.RewardBasedVideoAd.instance = null;
             UnityEngine.Advertisements.Advertisement.initialized = false;
         }
