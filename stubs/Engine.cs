@@ -43,8 +43,7 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-                .FirstOrDefault(c => type.IsInstanceOfType(c));
+            return Engine.Active<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
         }
     }
 
@@ -214,11 +213,10 @@ namespace UnityEngine
             return m;
         }
 
-        internal static bool Send(MonoBehaviour target, string message)
+        internal static void Send(MonoBehaviour target, string message)
         {
             var m = Method(target.GetType(), message);
             if (m != null) Guard(() => m.Invoke(target, null));
-            return m != null;
         }
 
         /// <summary>As in Unity, an exception in a script is logged and the loop goes on.</summary>
@@ -328,9 +326,16 @@ namespace UnityEngine
             coroutines.Remove(co);
         }
 
-        static IEnumerable<MonoBehaviour> Live()
+        /// <summary>The components of type T on active objects, in a list that the caller's calls may not change.</summary>
+        internal static List<T> Active<T>()
         {
-            return objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+            return objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToList();
+        }
+
+        /// <summary>Whether a component taken from Active is still there after the calls made since.</summary>
+        static bool StillActive(Component c)
+        {
+            return c && c.gameObject.activeInHierarchy;
         }
 
         /// <summary>One frame: later callbacks, Starts, Updates, coroutines, animations, destroys, a scene load.</summary>
@@ -341,22 +346,22 @@ namespace UnityEngine
             var calls = later.ToArray();
             later.Clear();
             foreach (var call in calls) Guard(call);
-            foreach (var mb in Live())
-                if (!mb.started && mb && mb.gameObject.activeInHierarchy)
+            foreach (var mb in Active<MonoBehaviour>())
+                if (!mb.started && StillActive(mb))
                 {
                     mb.started = true;
                     Send(mb, "Start");
                 }
-            foreach (var mb in Live())
-                if (mb.started && mb && mb.gameObject.activeInHierarchy) Send(mb, "Update");
+            foreach (var mb in Active<MonoBehaviour>())
+                if (mb.started && StillActive(mb)) Send(mb, "Update");
             foreach (var co in coroutines.ToArray())
             {
                 if (!coroutines.Contains(co) || co.frame == frame) continue;
                 if (co.wait is WaitForSeconds w ? Time.now - co.since >= w.seconds - 1e-5 : !(co.wait is AsyncOperation op) || op.isDone)
                     Resume(co);
             }
-            foreach (var animation in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Animation>().ToList())
-                if (animation && animation.gameObject.activeInHierarchy) animation.Step(Time.deltaTime);
+            foreach (var animation in Active<Animation>())
+                if (StillActive(animation)) animation.Step(Time.deltaTime);
             Input.down = Input.up = false;
             var doomed = destroyQueue.ToArray();
             destroyQueue.Clear();

@@ -193,7 +193,7 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default(RaycastHit);
-            foreach (var box in Engine.objects.Where(g => g.activeInHierarchy && (layerMask & 1 << g.layer) != 0).SelectMany(g => g.components.OfType<BoxCollider>()))
+            foreach (var box in Engine.Active<BoxCollider>().Where(b => (layerMask & 1 << b.gameObject.layer) != 0))
             {
                 float distance;
                 if (box.Hit(ray, out distance) && distance <= maxDistance && (hitInfo.collider == null || distance < hitInfo.distance))

@@ -53,6 +53,15 @@ public class BannerTests : GameTest
 {
     static int Period { get { return (int)(DateTime.Now.ToLocalTime() - new DateTime(2019, 1, 1, 0, 0, 0, 0).ToLocalTime()).TotalSeconds / 86400; } }
 
+    /// <summary>Scene 0, run until the banner shows or scene 1 has loaded.</summary>
+    static void StartLoader()
+    {
+        Host.LoadScene(0);
+        Host.Run(1);
+    }
+
+    string Cached(string name) { return Path.Combine(Data, name); }
+
     static bool SceneOneLoaded { get { return UnityEngine.Object.FindObjectOfType(typeof(GameManager)) != null; } }
 
     [Fact]
@@ -60,12 +69,11 @@ public class BannerTests : GameTest
     {
         using (var server = new BannerServer("1", "1", "promo.png", "com.example.promo"))
         {
-            Host.LoadScene(0);
-            Host.Run(1);
+            StartLoader();
 
             Assert.Equal(Period, PlayerPrefs.GetInt("BannerInfo3", 0));
-            Assert.StartsWith("1\n1\n", File.ReadAllText(Path.Combine(Data, "bannerinfo3.txt")));
-            Assert.True(File.Exists(Path.Combine(Data, "promo.png")));
+            Assert.StartsWith("1\n1\n", File.ReadAllText(Cached("bannerinfo3.txt")));
+            Assert.True(File.Exists(Cached("promo.png")));
             var sprite = Get<UnityEngine.UI.Image>("BannerManager/bannerImageFull").sprite;
             Assert.Equal(3, sprite.rect.width);
             Assert.Equal(2, sprite.rect.height);
@@ -85,12 +93,11 @@ public class BannerTests : GameTest
     {
         using (new BannerServer("1", "1", "clip.mp4", "com.example.clip"))
         {
-            Host.LoadScene(0);
-            Host.Run(1);
+            StartLoader();
 
             Assert.NotNull(Find("BannerManager/bannerVideoFull"));
             Assert.Null(Find("BannerManager/bannerImageFull"));
-            Assert.Contains("VideoPlayer.Play " + Path.Combine(Data, "clip.mp4"), Output.ToString());
+            Assert.Contains("VideoPlayer.Play " + Cached("clip.mp4"), Output.ToString());
 
             Do("click ButtonClose");
             Host.Step(2);
@@ -106,17 +113,16 @@ public class BannerTests : GameTest
     {
         using (var server = new BannerServer("1", "1", "promo.png", "com.example.promo"))
         {
-            File.WriteAllBytes(Path.Combine(Data, "promo.png"), BannerServer.Png);
-            File.WriteAllText(Path.Combine(Data, "bannerinfo3.txt"), "1\n1\nhttp://cache/promo.png\ncom.example.cached\n");
+            File.WriteAllBytes(Cached("promo.png"), BannerServer.Png);
+            File.WriteAllText(Cached("bannerinfo3.txt"), "1\n1\nhttp://cache/promo.png\ncom.example.cached\n");
             PlayerPrefs.SetInt("BannerInfo3", Period);
-            Host.LoadScene(0);
-            Host.Run(1);
+            StartLoader();
 
             Assert.Equal(0, server.Requests);
             Do("click bannerImageFull");
             Assert.Contains("id=com.example.cached", Output.ToString());
 
-            File.WriteAllText(Path.Combine(Data, "bannerinfo3.txt"), "1\n2\nhttp://cache/clip.mp4\ncom.example.clip\n");
+            File.WriteAllText(Cached("bannerinfo3.txt"), "1\n2\nhttp://cache/clip.mp4\ncom.example.clip\n");
             bool? ready = null;
             BannerManager.instance.LoadBanner(result => ready = result);
             Host.Step(2);
@@ -128,24 +134,21 @@ public class BannerTests : GameTest
     [Fact]
     public void BadHeaderOrNoConnectionLoadsTheLobbyAtOnceAndABadHeaderStopsFetchingForThePeriod()
     {
-        Host.LoadScene(0);
-        Host.Run(1);
+        StartLoader();
         Assert.True(SceneOneLoaded);
         Assert.Equal(0, PlayerPrefs.GetInt("BannerInfo3", 0));
 
         using (var server = new BannerServer("2", "1", "promo.png", "com.example.promo"))
         {
             Host.Reset();
-            Host.LoadScene(0);
-            Host.Run(1);
+            StartLoader();
             Assert.True(SceneOneLoaded);
-            Assert.Equal("1\n", File.ReadAllText(Path.Combine(Data, "bannerinfo3.txt")));
+            Assert.Equal("1\n", File.ReadAllText(Cached("bannerinfo3.txt")));
             Assert.Equal(Period, PlayerPrefs.GetInt("BannerInfo3", 0));
             Assert.Equal(1, server.Requests);
 
             Host.Reset();
-            Host.LoadScene(0);
-            Host.Run(1);
+            StartLoader();
             Assert.True(SceneOneLoaded);
             Assert.Equal(1, server.Requests);
             Assert.Null(Find("BannerManager/bannerImageFull"));
@@ -157,17 +160,16 @@ public class BannerTests : GameTest
     {
         using (new BannerServer("1", "1", "promo.png", "com.example.promo", "2", "clip.mp4", "com.example.clip"))
         {
-            Host.LoadScene(0);
-            Host.Run(1);
+            StartLoader();
 
             BannerManager.instance.ShowVideoBanner(true);
-            Assert.Contains("VideoPlayer.Play " + Path.Combine(Data, "clip.mp4"), Output.ToString());
+            Assert.Contains("VideoPlayer.Play " + Cached("clip.mp4"), Output.ToString());
             Do("click bannerVideoCustom");
             Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.example.clip", Output.ToString());
             BannerManager.instance.ShowVideoBanner(false);
             Assert.Null(Find("BannerManager/bannerVideoCustom"));
 
-            File.WriteAllText(Path.Combine(Data, "bannerinfo3.txt"), "1\n1\nhttp://cache/promo.png\ncom.example.promo\n");
+            File.WriteAllText(Cached("bannerinfo3.txt"), "1\n1\nhttp://cache/promo.png\ncom.example.promo\n");
             BannerManager.instance.LoadBanner(result => { });
             Host.Step(2);
             BannerManager.instance.ShowVideoBanner(true);
