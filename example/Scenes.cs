@@ -15,11 +15,11 @@ public static class Scenes
     /// <summary>The banner list's address; null keeps the one in BannerManager.</summary>
     public static string BannerUrl;
 
-    /// <summary>Stage layouts, top row farthest: S start, . walk, E exit, space no tile.</summary>
-    static readonly string[] StageMaps =
+    /// <summary>Stage layouts, top row farthest: S start, . walk, E exit, space no tile; one for each of the 36 doors.</summary>
+    static readonly string[] StageMaps = new[]
     {
         "E|.|S", "E.|.S", "..E|S..", "E|.|S", ".E|..|S.", "E|.|S", "E..|..S", "E|.|S", "E|.|S", "E|.|S", "E|.|S",
-    };
+    }.Concat(Enumerable.Repeat("E|.|S", 25)).ToArray();
 
     public static void Register()
     {

@@ -155,6 +155,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
         if (www.isNetworkError)
         {
             Debug.Log(www.error);
+            www.Dispose();
             readyCB(false);
         }
         else
@@ -167,6 +168,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
                 {
                     writeStringToFile("1\n", "bannerinfo3.txt");
                     SaveBannerTime();
+                    www.Dispose();
                     readyCB(false);
                     yield break;
                 }
@@ -175,6 +177,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
                 {
                     writeStringToFile("1\n", "bannerinfo3.txt");
                     SaveBannerTime();
+                    www.Dispose();
                     readyCB(false);
                     yield break;
                 }
@@ -233,7 +236,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
                             checkCount--;
                             if (checkCount == 0)
                             {
-                                finish(1);
+                                finish?.Invoke(1);
                             }
                         }));
                     }
@@ -256,7 +259,15 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
         }
         catch (Exception)
         {
+            // Downloads already started must not report success after this failure.
+            finish = null;
             readyCB(false);
+        }
+
+        // With no media line no download reports back, so the list is finished here.
+        if (checkCount == 0)
+        {
+            finish?.Invoke(1);
         }
     }
 
@@ -287,7 +298,10 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
             yield break;
         }
 
-        ParseDataLocal(checkSplit);
+        if (!ParseDataLocal(checkSplit))
+        {
+            yield break;
+        }
         ready = true;
 
         // Only full-screen entries count as success; a cache holding only type 2 entries reports
@@ -303,7 +317,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
 
     }
 
-    private void ParseDataLocal(string[] getData)
+    private bool ParseDataLocal(string[] getData)
     {
         BannerInfo bannerinfo = null;
         int first = 1;
@@ -345,19 +359,21 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
         catch (Exception)
         {
             readyCB(false);
+            return false;
         }
+        return true;
     }
 
     /// <summary>
     /// Saves the response body under the URL's last segment, replacing any earlier copy. Calls
-    /// finish(1) when saved and finish(0) on a network error or when no path can be built.
+    /// finish(1) when saved and finish(0) on a network or HTTP error or when no path can be built.
     /// </summary>
     IEnumerator DownloadResFile(BannerInfo info, Action<int> finish)
     {
         UnityWebRequest www = UnityWebRequest.Get(info.url);
         yield return www.SendWebRequest();
 
-        if (www.isNetworkError)
+        if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
             finish(0);
@@ -380,6 +396,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
                 finish(1);
             }
         }
+        www.Dispose();
     }
 
 
@@ -440,6 +457,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
                 // Pivot in the centre, 100 pixels per unit.
                 bannerImageFull.sprite = Sprite.Create(texture2D, rect, new Vector2(0.5f, 0.5f), 100);
 
+                bannerImageFull.GetComponent<Button>().onClick.RemoveAllListeners();
                 bannerImageFull.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     Application.OpenURL(string.Format("https://play.google.com/store/apps/details?id={0}", bannerList[selectIndex].productID));
@@ -467,6 +485,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
                 AdsVideo.GetComponent<VideoPlayer>().Play();
 
 
+                bannerVideoFull.GetComponent<Button>().onClick.RemoveAllListeners();
                 bannerVideoFull.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     Application.OpenURL(string.Format("https://play.google.com/store/apps/details?id={0}", bannerList[selectIndex].productID));

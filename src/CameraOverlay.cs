@@ -14,14 +14,14 @@ public class CameraOverlay : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // Nested descendants are included, because GetComponentsInChildren walks the whole
-        // hierarchy.
+        // GetComponentsInChildren walks the whole hierarchy; only direct children are kept, so a
+        // quad nested under another is not sized on top of its parent's scale.
         Transform[] children = gameObject.GetComponentsInChildren<Transform>();
         if (children.Length > 0)
         {
             foreach (Transform child in children)
             {
-                if (child != transform) //You will get parent too with GetComponentsInChildren, so exclude it
+                if (child.parent == transform) //You will get parent too with GetComponentsInChildren, so exclude it
                 {
                     if (quads == null)
                         quads = new List<Transform>();
@@ -45,6 +45,7 @@ public class CameraOverlay : MonoBehaviour
     {
         if (GetComponent<Camera>() && quads != null)
         {
+            quads.RemoveAll(quad => quad == null);
             if (GetComponent<Camera>().orthographic)
             {
                 // View height is twice orthographicSize and width follows the screen aspect; size
@@ -65,14 +66,14 @@ public class CameraOverlay : MonoBehaviour
                 {
                     float distance = Vector3.Distance(quadTransform.position, GetComponent<Camera>().transform.position);
                     // Facing the camera keeps the quad square to the view, so the frustum size
-                    // fits it.
-                    quadTransform.LookAt(GetComponent<Camera>().transform);
+                    // fits it. A quad shows its -Z side, so its forward points away from the camera.
+                    quadTransform.forward = quadTransform.position - GetComponent<Camera>().transform.position;
 
-                    // Inside the near plane the quad is moved, and its distance is measured again
-                    // before sizing.
+                    // Inside the near plane the quad is moved away along its own forward, and its
+                    // distance is measured again before sizing.
                     if (distance < GetComponent<Camera>().nearClipPlane)
                     {
-                        Vector3 translatePlease = 1.1f* GetComponent<Camera>().nearClipPlane*quadTransform.forward;
+                        Vector3 translatePlease = 1.1f* GetComponent<Camera>().nearClipPlane*Vector3.forward;
                         quadTransform.Translate(translatePlease);
 
                         distance = Vector3.Distance(quadTransform.position, GetComponent<Camera>().transform.position);

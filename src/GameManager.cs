@@ -156,7 +156,7 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
     public void NextStage()
     {
         currentStageNo++;
-        if (currentStageNo >= MonoBehaviourSingleton<StageManager>.instance.GetTotalStageCount())
+        if (currentStageNo > MonoBehaviourSingleton<StageManager>.instance.GetTotalStageCount())
         {
             MonoBehaviourSingleton<StageManager>.instance.ClearStage();
             MonoBehaviourSingleton<CharacterController>.instance.gameObject.SetActive(false);
@@ -328,7 +328,7 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
 
     public void StartMyLastStage()
     {
-        if (Immortal<UserDataManager>.instance.GetCurrentStage() < MonoBehaviourSingleton<StageManager>.instance.GetTotalStageCount())
+        if (Immortal<UserDataManager>.instance.GetCurrentStage() <= MonoBehaviourSingleton<StageManager>.instance.GetTotalStageCount())
             StartStage(Immortal<UserDataManager>.instance.GetCurrentStage());
     }
 

@@ -45,6 +45,7 @@ public class GoogleAdmob : MonoBehaviourSingleton<GoogleAdmob>
             string adIdBanner = "YOUR_ADMOB_BANNER_UNIT_ID";
 
             // create a banner _ size and position
+            bannerView?.Destroy();
             bannerView = new BannerView(adIdBanner, AdSize.Banner, AdPosition.Bottom);
 
             // Called when an ad request has successfully loaded.
@@ -154,6 +155,7 @@ public class GoogleAdmob : MonoBehaviourSingleton<GoogleAdmob>
         }
         else
         {
+            interstitial.Destroy();
             RequestInterstitial();
             finishInterstitial?.Invoke(0);
         }

@@ -12,8 +12,8 @@ public class Immortal<T> : MonoBehaviour where T : Immortal<T>
 		{
 			if (m_Instance == null)
 			{
-				m_Instance = FindObjectOfType(typeof(T)) as T;
-				if (m_Instance == null)
+				T found = FindObjectOfType(typeof(T)) as T;
+				if (found == null)
 				{					
 					if (canCreate)
 					{
@@ -28,7 +28,7 @@ public class Immortal<T> : MonoBehaviour where T : Immortal<T>
 				}
 				else
 				{
-					((Immortal<T>)m_Instance).Init();
+					((Immortal<T>)found).Init();
 				}
 			}
 

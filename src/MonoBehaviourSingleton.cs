@@ -16,9 +16,9 @@ public abstract class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBe
         {
             if (m_Instance == null)
             {
-                m_Instance = FindObjectOfType(typeof(T)) as T;
+                T found = FindObjectOfType(typeof(T)) as T;
 
-                if (m_Instance == null)
+                if (found == null)
                 {
                     if(canCreate)
                         m_Instance = (new GameObject(typeof(T).ToString(), typeof(T))).GetComponent<T>();
@@ -30,7 +30,7 @@ public abstract class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBe
                 }
                 else
                 {
-                    m_Instance.Init();
+                    found.Init();
                 }
             }
 

@@ -16,7 +16,8 @@ public class Singleton<T> where T : class , new()
             {
                 lock (_syncobj)
                 {                    
-                    m_instance = new T();
+                    if (m_instance == null)
+                        m_instance = new T();
                 }
             }
 

@@ -17,6 +17,7 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (var call in listeners.ToList()) call(); }
     }
 }
@@ -60,12 +61,12 @@ namespace UnityEngine.Networking
         public string text { get { return Encoding.UTF8.GetString(data); } }
     }
 
-    /// <summary>Fetches for real (http(s), and file:// from disk), blocking, when sent.</summary>
+    /// <summary>Fetches for real (http(s), and file:// from disk), blocking, when sent; a status of 400 or more is an HTTP error.</summary>
     public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         string url;
-        public bool isNetworkError, isDone;
+        public bool isNetworkError, isHttpError, isDone;
         public string error;
         public DownloadHandler downloadHandler = new DownloadHandler();
 
@@ -76,7 +77,14 @@ namespace UnityEngine.Networking
             try
             {
                 var uri = new Uri(url);
-                downloadHandler.data = uri.IsFile ? File.ReadAllBytes(uri.LocalPath) : client.GetAsync(uri).Result.Content.ReadAsByteArrayAsync().Result;
+                if (uri.IsFile) downloadHandler.data = File.ReadAllBytes(uri.LocalPath);
+                else
+                {
+                    var response = client.GetAsync(uri).Result;
+                    isHttpError = (int)response.StatusCode >= 400;
+                    if (isHttpError) error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                    downloadHandler.data = response.Content.ReadAsByteArrayAsync().Result;
+                }
             }
             catch (Exception e)
             {

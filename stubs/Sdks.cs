@@ -48,6 +48,8 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded() { return loaded; }
 
+        public void Destroy() { loaded = false; }
+
         protected void Load(string unitId)
         {
             Console.WriteLine(GetType().Name + ".LoadAd " + unitId);
@@ -89,7 +91,6 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request) { Load(adUnitId); }
         public void Show() { Show(() => { }); }
-        public void Destroy() { loaded = false; }
     }
 
     public class RewardBasedVideoAd : Ad

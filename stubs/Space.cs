@@ -85,7 +85,16 @@ namespace UnityEngine
             return d > 359.9999f ? 0 : d;
         }
 
-        public Vector3 forward { get { return TransformDirection(new Vector3(0, 0, 1)); } }
+        /// <summary>Setting it turns the transform to look along the value, with no roll.</summary>
+        public Vector3 forward
+        {
+            get { return TransformDirection(Vector3.forward); }
+            set
+            {
+                var d = value.normalized;
+                eulerAngles = new Vector3(-(float)Math.Asin(d.y) * Mathf.Rad2Deg, Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, 0);
+            }
+        }
 
         internal Vector3 TransformDirection(Vector3 v) { return Vector3.From(N.Vector3.Transform(v.N, rotation)); }
 
@@ -94,12 +103,6 @@ namespace UnityEngine
         public Transform GetChild(int index) { return children[index]; }
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-
-        public void LookAt(Transform target)
-        {
-            var d = (target.position - position).normalized;
-            eulerAngles = new Vector3(-(float)Math.Asin(d.y) * Mathf.Rad2Deg, Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, 0);
-        }
 
         /// <summary>Moves along the transform's own axes.</summary>
         public void Translate(Vector3 translation) { position += TransformDirection(translation); }

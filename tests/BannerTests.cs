@@ -109,6 +109,18 @@ public class BannerTests : GameTest
     }
 
     [Fact]
+    public void NewPeriodListWithNoEntriesStampsThePeriodAndLoadsTheLobby()
+    {
+        using (new BannerServer("1"))
+        {
+            StartLoader();
+
+            Assert.Equal(Period, PlayerPrefs.GetInt("BannerInfo3", 0));
+            Assert.True(SceneOneLoaded);
+        }
+    }
+
+    [Fact]
     public void SamePeriodReadsTheCacheWithoutFetchingAndIsReadyOnlyWithAFullBanner()
     {
         using (var server = new BannerServer("1", "1", "promo.png", "com.example.promo"))

@@ -11,10 +11,19 @@ public class DressingTests : GameTest
         Host.LoadScene(1);
         var cube = Find("Cube").transform;
         float start = cube.position.x;
+        var camera = Find("OverlayCamera").transform;
+        var near = new GameObject("Near").transform;
+        near.parent = camera;
+        near.localPosition = new Vector3(0.1f, 0, 0.1f);
         Host.Step(2);
 
         // Perspective: 5 units away at 60 degrees, 2 * 5 * tan(30) high, times 1080 / 1920 wide.
-        AssertAt(new Vector3(3.2476f, 5.7735f, 1), Find("OverlayCamera/Quad").transform.localScale);
+        var quad = Find("OverlayCamera/Quad").transform;
+        AssertAt(new Vector3(3.2476f, 5.7735f, 1), quad.localScale);
+        Assert.True(Vector3.Distance(quad.position + quad.forward, camera.position) > 5.9f);
+        // Inside the 0.3 near plane: moved 0.33 straight away from the camera, then sized there.
+        AssertAt(camera.position + new Vector3(0.1f, 0, 0.1f) * (1 + 0.33f / 0.1414f), near.position);
+        AssertAt(new Vector3(0.3062f, 0.5443f, 1), near.localScale);
         Get<Camera>("OverlayCamera").orthographic = true;
         Host.Step(1);
         AssertAt(new Vector3(5.625f, 10, 1), Find("OverlayCamera/Quad").transform.localScale);

@@ -95,9 +95,15 @@ public class PlayTests : GameTest
     [Fact]
     public void ClearingTheEndOfTheStageListShowsAllClear()
     {
-        StartLobby(10);
+        StartLobby(35);
         Do("click Play", "wait 1.2", "tap MoveUp", "wait 0.5", "tap MoveUp", "wait 3");
+        Assert.Null(Find("UI/AllClear"));
+        Assert.Contains("Firebase StartStage_36", Output.ToString());
 
+        Host.Reset();
+        StartLobby(36);
+        Do("click Play", "wait 1.2", "tap MoveUp", "wait 0.5", "tap MoveUp", "wait 3");
+        Assert.Contains("Firebase SuccessStage_36", Output.ToString());
         Assert.NotNull(Find("UI/AllClear"));
         Assert.NotNull(Find("UI/Lobby"));
         Do("click AllClear/Close");

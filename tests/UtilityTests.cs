@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using Stubs;
+using UnityEngine;
 using Xunit;
 
-public class UtilityTests
+public class UtilityTests : GameTest
 {
     class Item { }
 
@@ -50,5 +52,16 @@ public class UtilityTests
     public void SingletonGivesOneInstance()
     {
         Assert.Same(Singleton<List<int>>.instance, Singleton<List<int>>.instance);
+
+        // Found in a scene before its own Awake ran: still set up, so it outlives the next load.
+        UserDataManager found = null;
+        Host.Scenes.Add(() =>
+        {
+            new GameObject("Progress", typeof(UserDataManager));
+            found = Immortal<UserDataManager>.instance;
+        });
+        Host.LoadScene(2);
+        Host.LoadScene(1);
+        Assert.Same(found, Immortal<UserDataManager>.instance);
     }
 }
