@@ -45,7 +45,7 @@ public class LobbyStageBox : MonoBehaviour
         targetRotate = transform.eulerAngles;
         float targetYRot = 0f;
 
-        int currentBlock = Mathf.CeilToInt((float)Immortal<UserDataManager>.instance.GetCurrentStage() / 9f);
+        int currentBlock = Mathf.CeilToInt(Immortal<UserDataManager>.instance.GetCurrentStage() / 9f);
 
 
         if (currentBlock == 1)
@@ -65,7 +65,6 @@ public class LobbyStageBox : MonoBehaviour
             targetYRot = 270;
         }       
 
-        float yRotate = CommonFunc.GetDegreeAbs(targetYRot - this.transform.eulerAngles.y);
         targetRotate.y = targetYRot;
         transform.eulerAngles = targetRotate;
     }
@@ -95,7 +94,7 @@ public class LobbyStageBox : MonoBehaviour
                 targetRotate = transform.eulerAngles;
                 float targetYRot = 0f;
 
-                int currentBlock = Mathf.CeilToInt((float)Immortal<UserDataManager>.instance.GetCurrentStage() / 9f);
+                int currentBlock = Mathf.CeilToInt(Immortal<UserDataManager>.instance.GetCurrentStage() / 9f);
                 if (currentBlock == 1)
                 {
                     targetYRot = 0;
@@ -205,7 +204,7 @@ public class LobbyStageBox : MonoBehaviour
         targetRotate = transform.eulerAngles;
         float targetYRot = 0f;
 
-        int currentBlock = Mathf.CeilToInt((float)Immortal<UserDataManager>.instance.GetCurrentStage() / 9f);
+        int currentBlock = Mathf.CeilToInt(Immortal<UserDataManager>.instance.GetCurrentStage() / 9f);
 
         if (currentBlock == 1)
         {
