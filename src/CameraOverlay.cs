@@ -50,7 +50,7 @@ public class CameraOverlay : MonoBehaviour
             {
                 // View height is twice orthographicSize and width follows the screen aspect; size
                 // 5 at 16:9 gives about 17.78 by 10.
-                float cameraAspect = (float)Screen.width / (float)Screen.height;
+                float cameraAspect = (float)Screen.width / Screen.height;
                 float orthoHeight = GetComponent<Camera>().orthographicSize * 2;
                 Vector3 revScale = new Vector3(orthoHeight * cameraAspect, orthoHeight, 0);
 
@@ -73,8 +73,7 @@ public class CameraOverlay : MonoBehaviour
                     // distance is measured again before sizing.
                     if (distance < GetComponent<Camera>().nearClipPlane)
                     {
-                        Vector3 translatePlease = 1.1f* GetComponent<Camera>().nearClipPlane*Vector3.forward;
-                        quadTransform.Translate(translatePlease);
+                        quadTransform.Translate(1.1f* GetComponent<Camera>().nearClipPlane*Vector3.forward);
 
                         distance = Vector3.Distance(quadTransform.position, GetComponent<Camera>().transform.position);
                     }
