@@ -499,7 +499,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
         catch (Exception e)
         {
             // The caller still gets closeCallback, so startup carries on after the error.
-            FirebaseAnalytics.LogEvent("ShowFullBanner  Error", e.Message.ToString(), 0);
+            FirebaseAnalytics.LogEvent("ShowFullBanner  Error", e.Message, 0);
             closeCallback?.Invoke();
         }
     }
@@ -531,9 +531,7 @@ public class BannerManager : MonoBehaviourSingleton<BannerManager> {
         {
             FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
             StreamReader sr = new StreamReader(file);
-            string str = null;
-
-            str = sr.ReadToEnd();
+            string str = sr.ReadToEnd();
             sr.Close();
             file.Close();
 
