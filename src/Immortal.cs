@@ -23,7 +23,7 @@ public class Immortal<T> : MonoBehaviour where T : Immortal<T>
 					
 					if (m_Instance == null)
 					{
-						Debug.LogError("Immortal Instance Init ERROR - " + typeof(T).ToString()+"");
+						Debug.LogError("Immortal Instance Init ERROR - " + typeof(T).ToString());
 					}
 				}
 				else

@@ -33,7 +33,6 @@ public class ObjectPoolDictionary<T, K> where K : class
     public K Find(T _key)
     {
         K pObj;
-        pObj = null;
         if (dictObject.TryGetValue(_key, out pObj))
         {
             return pObj;
